@@ -1,0 +1,4 @@
+namespace SharpAccessory.GenericBusinessClient.Plugging
+{
+    public delegate void BroadcastContextEventHandler(object sender, BroadcastContextEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace SharpAccessory.GenericBusinessClient.Plugging
+{
+    public delegate void PluginCallback(Plugin sender, ref PluginMessage msg);
+}

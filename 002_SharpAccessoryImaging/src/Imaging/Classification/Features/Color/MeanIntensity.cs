@@ -1,0 +1,142 @@
+#region Using directives
+
+using System;
+using System.Drawing;
+
+using SharpAccessory.Imaging.Processors;
+using SharpAccessory.Imaging.Segmentation;
+using SharpAccessory.Threading;
+
+#endregion
+
+namespace SharpAccessory.Imaging.Classification.Features.Color
+{
+	public sealed class MeanIntensity : Feature
+	{
+		private const string NAME = "MeanIntensity";
+
+		#region Public interface
+
+		public MeanIntensity(double value)
+			: base(NAME, value)
+		{
+		}
+
+		public static void ProcessLayer(ObjectLayer layer, BitmapProcessor processor)
+		{
+			Accessory.EnsureNotNull("layer", layer);
+			Accessory.EnsureNotNull("processor", processor);
+
+			Parallel.For(0, layer.Objects.Count, delegate(int i)
+			{
+				var imageObject = layer.Objects[i];
+
+				double value = MeanIntensity.GetValue(imageObject, processor);
+
+				imageObject.Features.Add(new MeanIntensity(value));
+			});
+		}
+
+		public static void ProcessLayer(ObjectLayer layer, GrayscaleProcessor processor)
+		{
+			Accessory.EnsureNotNull("layer", layer);
+			Accessory.EnsureNotNull("processor", processor);
+
+			Parallel.For(0, layer.Objects.Count, delegate(int i)
+			{
+				var imageObject = layer.Objects[i];
+
+				double value = MeanIntensity.GetValue(imageObject, processor);
+
+				imageObject.Features.Add(new MeanIntensity(value));
+			});
+		}
+
+		public static double GetValue(ImageObject imageObject, BitmapProcessor processor)
+		{
+			Accessory.EnsureNotNull("imageObject", imageObject);
+			Accessory.EnsureNotNull("processor", processor);
+			imageObject.EnsureAssignedToLayer();
+
+			Rectangle rectangle = imageObject.Contour.FindBoundingBox();
+			int left, right, top, bottom;
+			IMap map;
+			uint id;
+
+			bottom = rectangle.Bottom;
+			right = rectangle.Right;
+			top = rectangle.Y;
+			left = rectangle.X;
+			map = imageObject.Layer.Map;
+			id = imageObject.Id;
+
+			int total = 0;
+			double sum = 0;
+
+			for (int y = top; y < bottom; y++)
+			{
+				for (int x = left; x < right; x++)
+				{
+					if (map[x, y] == id)
+					{
+						uint bgr = processor[x, y];
+						uint red = (bgr & 0xff0000) >> 16;
+						uint green = (bgr & 0xff00) >> 8;
+						uint blue = bgr & 0xff;
+
+						sum += red + green + blue;
+
+						total += 3;
+					}
+				}
+			}
+
+			if (total == 0)
+				return Double.NaN;
+
+			return sum / total;
+		}
+
+		public static double GetValue(ImageObject imageObject, GrayscaleProcessor processor)
+		{
+			Accessory.EnsureNotNull("imageObject", imageObject);
+			Accessory.EnsureNotNull("processor", processor);
+			imageObject.EnsureAssignedToLayer();
+
+			Rectangle rectangle = imageObject.Contour.FindBoundingBox();
+			int left, right, top, bottom;
+			IMap map;
+			uint id;
+
+			bottom = rectangle.Bottom;
+			right = rectangle.Right;
+			top = rectangle.Y;
+			left = rectangle.X;
+			map = imageObject.Layer.Map;
+			id = imageObject.Id;
+
+			int total = 0;
+			double sum = 0;
+
+			for (int y = top; y < bottom; y++)
+			{
+				for (int x = left; x < right; x++)
+				{
+					if (map[x, y] == id)
+					{
+						sum += processor[x, y];
+
+						total++;
+					}
+				}
+			}
+
+			if (total == 0)
+				return Double.NaN;
+
+			return sum / total;
+		}
+
+		#endregion
+	}
+}
