@@ -1,0 +1,11 @@
+namespace SharpAccessory.Resources
+{
+    enum InternalResource
+    {
+        [EmbeddedResource("English.txt")]
+        English,
+
+        [EmbeddedResource("German.txt")]
+        German
+    }
+}
