@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.ExceptionServices;
 
 namespace SharpAccessory.Threading
 {
@@ -10,7 +11,8 @@ namespace SharpAccessory.Threading
         #region Methods
 
         /// <summary>
-        /// Runs the iterations of a loop in parallel and returns when all of them are done.
+        /// Runs the iterations of a loop in parallel and returns when all of them are done. An exception
+        /// of a single iteration is thrown as it is.
         /// </summary>
         /// <param name="fromInclusive">The first index.</param>
         /// <param name="toExclusive">The index after the last one.</param>
@@ -18,7 +20,14 @@ namespace SharpAccessory.Threading
         public static void For(int fromInclusive, int toExclusive, Action<int> body)
         {
             Accessory.EnsureNotNull("body", body);
-            System.Threading.Tasks.Parallel.For(fromInclusive, toExclusive, body);
+            try
+            {
+                System.Threading.Tasks.Parallel.For(fromInclusive, toExclusive, body);
+            }
+            catch (AggregateException e) when (e.InnerExceptions.Count == 1)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
         }
 
         #endregion

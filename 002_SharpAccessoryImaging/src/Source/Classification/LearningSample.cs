@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SharpAccessory.Collections;
-using SharpAccessory.Temporary;
 
 namespace SharpAccessory.Imaging.Classification
 {

@@ -19,7 +19,7 @@ namespace SharpAccessory.Imaging.Classification
 		//---------------------------------------------------------------------
 		public int FindOptimalThreshold(int[] histogram)
 		{
-			SharpAccessory.Temporary.Accessory.EnsureNotNull("histogram", histogram);
+			Accessory.EnsureNotNull("histogram", histogram);
 
 			int length = histogram.Length;
 			int levelMax = length - 2;
@@ -54,7 +54,7 @@ namespace SharpAccessory.Imaging.Classification
 
 				if (m != 0 && m != 1)
 				{
-					double t = Math.Pow(avgMAll * m - avgM, 2) / (m * (1 - m));
+					double t = System.Math.Pow(avgMAll * m - avgM, 2) / (m * (1 - m));
 
 					if (t > weightMax)
 					{
@@ -69,7 +69,7 @@ namespace SharpAccessory.Imaging.Classification
 		//---------------------------------------------------------------------
 		public int[] GetHistogram(GrayscaleProcessor processor)
 		{
-			SharpAccessory.Temporary.Accessory.EnsureNotNull("processor", processor);
+			Accessory.EnsureNotNull("processor", processor);
 			uint[] buffer = processor.GetPixels();
 			int[] histogram = new int[256];
 			byte pixel;

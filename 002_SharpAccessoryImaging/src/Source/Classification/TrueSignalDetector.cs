@@ -5,7 +5,6 @@ using SharpAccessory.Collections;
 using SharpAccessory.Imaging;
 using SharpAccessory.Imaging.Processors;
 using SharpAccessory.Imaging.Segmentation;
-using SharpAccessory.Temporary;
 using SharpAccessory.Threading;
 
 namespace SharpAccessory.Imaging.Classification

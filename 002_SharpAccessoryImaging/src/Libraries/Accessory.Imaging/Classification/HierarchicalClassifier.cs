@@ -59,7 +59,7 @@ namespace SharpAccessory.Imaging.Classification
             string[] features = FindContainedFeatures(samples);
 
             //desired classifier complexity is based on number of classes and features
-            int desiredComplexity = Math.Max(FindContainedClasses(samples).Length * features.Length, 1);
+            int desiredComplexity = System.Math.Max(FindContainedClasses(samples).Length * features.Length, 1);
 
             return Construct(samples, desiredComplexity);
         }

@@ -138,15 +138,15 @@ namespace SharpAccessory.Imaging.Segmentation
 				Point pt2 = points[i + 1];
 				Point pt1 = points[i];
 
-				belowLine05 = Math.Min(belowLine05, pt1.X - pt1.Y);
-				aboveLine05 = Math.Max(aboveLine05, pt1.X - pt1.Y);
-				belowLine05025 = Math.Min(belowLine05025, pt1.X + pt1.Y);
-				aboveLine05025 = Math.Max(aboveLine05025, pt1.X + pt1.Y);
+				belowLine05 = System.Math.Min(belowLine05, pt1.X - pt1.Y);
+				aboveLine05 = System.Math.Max(aboveLine05, pt1.X - pt1.Y);
+				belowLine05025 = System.Math.Min(belowLine05025, pt1.X + pt1.Y);
+				aboveLine05025 = System.Math.Max(aboveLine05025, pt1.X + pt1.Y);
 
-				xmin = Math.Min(xmin, pt1.X);
-				xmax = Math.Max(xmax, pt1.X);
-				ymin = Math.Min(ymin, pt1.Y);
-				ymax = Math.Max(ymax, pt1.Y);
+				xmin = System.Math.Min(xmin, pt1.X);
+				xmax = System.Math.Max(xmax, pt1.X);
+				ymin = System.Math.Min(ymin, pt1.Y);
+				ymax = System.Math.Max(ymax, pt1.Y);
 
 				int dx = pt2.X - pt1.X;
 				int dy = pt2.Y - pt1.Y;

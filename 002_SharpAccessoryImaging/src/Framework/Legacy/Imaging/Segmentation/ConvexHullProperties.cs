@@ -101,7 +101,7 @@ namespace SharpAccessory.Imaging.Segmentation
 				double dx = p.X - p1.X;
 				double dy = p.Y - p1.Y;
 
-				length += Math.Sqrt(dx * dx + dy * dy);
+				length += System.Math.Sqrt(dx * dx + dy * dy);
 			}
 
 			return (float)length;
@@ -126,7 +126,7 @@ namespace SharpAccessory.Imaging.Segmentation
 				area += xk * delta;
 			}
 
-			area = 0.5f * Math.Abs(area);
+			area = 0.5f * System.Math.Abs(area);
 
 			return area;
 		}

@@ -112,7 +112,7 @@ namespace SharpAccessory.Imaging.Classification.Features.Color
 				sum += delta * delta;
 			}
 
-			return Math.Sqrt(sum / (total - 1));
+			return System.Math.Sqrt(sum / (total - 1));
 		}
 
 		public static double GetValue(ImageObject imageObject, GrayscaleProcessor processor)
@@ -169,7 +169,7 @@ namespace SharpAccessory.Imaging.Classification.Features.Color
 				sum += delta * delta;
 			}
 
-			return Math.Sqrt(sum / (total - 1));
+			return System.Math.Sqrt(sum / (total - 1));
 		}
 
 		#endregion

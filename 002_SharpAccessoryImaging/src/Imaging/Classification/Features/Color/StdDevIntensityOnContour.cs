@@ -95,7 +95,7 @@ namespace SharpAccessory.Imaging.Classification.Features.Color
 				sum += delta * delta;
 			}
 
-			return Math.Sqrt(sum / (total - 1));
+			return System.Math.Sqrt(sum / (total - 1));
 		}
 
 		public static double GetValue(Contour contour, GrayscaleProcessor processor)
@@ -136,7 +136,7 @@ namespace SharpAccessory.Imaging.Classification.Features.Color
 				sum += delta * delta;
 			}
 
-			return Math.Sqrt(sum / (total - 1));
+			return System.Math.Sqrt(sum / (total - 1));
 		}
 
 		#endregion

@@ -1,6 +1,5 @@
 using SharpAccessory.Imaging.Classification;
 using SharpAccessory.Imaging.Segmentation;
-using SharpAccessory.Temporary;
 
 namespace SharpAccessory.Imaging.Classification.Features.Size
 {
