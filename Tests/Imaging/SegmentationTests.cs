@@ -238,5 +238,34 @@ namespace SharpAccessory.Tests.Imaging
             Assert.Equal(segment.Depth, points.Max(p => p.Depth));
             Assert.Empty(ConcaveContourSegment.FindAll(bar));
         }
+    
+        [Fact]
+        public void ObjectRenderer_DrawsContoursOrFilledObjectsInTheirClassColour()
+        {
+            var layer = Images.Layer("......",
+                                     ".111..",
+                                     ".111.2",
+                                     ".111..");
+            layer.Objects.GetObjectById(2).Class = new SharpAccessory.Imaging.Classification.Class("c", Color.Red);
+            var renderer = new ObjectRenderer { DefaultColor = Color.Lime };
+
+            using (var bitmap = new Bitmap(6, 4))
+            {
+                using (var g = Graphics.FromImage(bitmap))
+                    renderer.RenderLayer(layer, g);
+                Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(1, 1).ToArgb());
+                Assert.Equal(0, bitmap.GetPixel(2, 2).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(5, 2).ToArgb());
+            }
+            using (var bitmap = new Bitmap(6, 4))
+            {
+                renderer.RenderFilled = true;
+                using (var g = Graphics.FromImage(bitmap))
+                    renderer.RenderObject(layer.Objects.GetObjectById(1), g, Color.Blue);
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(2, 2).ToArgb());
+                Assert.Equal(Color.Black.ToArgb(), bitmap.GetPixel(1, 1).ToArgb());
+                Assert.Equal(0, bitmap.GetPixel(5, 2).ToArgb());
+            }
+        }
     }
 }
