@@ -28,7 +28,7 @@ namespace SharpAccessory.Tests.Imaging
             Assert.Equal(new[] { 16, 30, 154 }, Sizes(given));
             Assert.Equal(new[] { 16, 30, 154 }, Sizes(optimal));
             Assert.All(given.Objects, o => Assert.False(o.Contour.IsEmpty));
-            Assert.Equal(1, Sizes(new ThresholdSegmentation().Execute(p, 250)).Length);
+            Assert.Single(Sizes(new ThresholdSegmentation().Execute(p, 250)));
         }
 
         [Fact]
