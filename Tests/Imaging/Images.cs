@@ -62,6 +62,17 @@ namespace SharpAccessory.Tests.Imaging
             return count;
         }
 
+        /// <summary>One object of two discs, centred at (12, 12) and (27, 12), radius 9.</summary>
+        public static ObjectLayer TwoOverlappingDiscs()
+        {
+            var map = new Map(40, 24);
+            for (int y = 0; y < 24; y++)
+                for (int x = 0; x < 40; x++)
+                    if (InDisc(x, y, 12, 12, 9) || InDisc(x, y, 27, 12, 9))
+                        map[x, y] = 1;
+            return Layer(map);
+        }
+
         public static bool InDisc(int x, int y, double cx, double cy, double r)
         {
             return (x - cx) * (x - cx) + (y - cy) * (y - cy) <= r * r;

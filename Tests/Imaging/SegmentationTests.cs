@@ -115,12 +115,7 @@ namespace SharpAccessory.Tests.Imaging
         [Fact]
         public void ConcaveObjectSeparation_CutsTwoTouchingDiscsAtTheirNeck()
         {
-            var map = new Map(40, 24);
-            for (int y = 0; y < 24; y++)
-                for (int x = 0; x < 40; x++)
-                    if (Images.InDisc(x, y, 12, 12, 9) || Images.InDisc(x, y, 27, 12, 9))
-                        map[x, y] = 1;
-            var layer = new ConnectedComponentCollector().Execute(map);
+            var layer = Images.TwoOverlappingDiscs();
 
             var separated = new ConcaveObjectSeparation().Execute(layer, 0, 2, false);
 
