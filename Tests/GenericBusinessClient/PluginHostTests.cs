@@ -25,7 +25,13 @@ namespace SharpAccessory.Tests.GenericBusinessClient
     {
         private readonly Form form = new Form { Size = new Size(600, 400) };
         private readonly ProgramControl pc = new ProgramControl();
+        private readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
+        private readonly List<string> dialogs = new List<string>();
 
+        /// <summary>
+        /// Shows a window with a program control; every <see cref="UnhandledExceptionDialog"/> is
+        /// closed and its text kept in <see cref="dialogs"/>, which must be empty at the end.
+        /// </summary>
         public PluginHostTests()
         {
             RecordingPlugin.Journal.Clear();
@@ -33,13 +39,24 @@ namespace SharpAccessory.Tests.GenericBusinessClient
             pc.Dock = DockStyle.Fill;
             pc.Parent = form;
             form.Show();
+            closer.Tick += delegate
+            {
+                foreach (var dialog in Application.OpenForms.OfType<UnhandledExceptionDialog>().ToArray())
+                {
+                    dialogs.Add(dialog.Controls.OfType<TextBox>().Single().Text);
+                    dialog.Close();
+                }
+            };
+            closer.Start();
         }
 
         public void Dispose()
         {
+            closer.Dispose();
             RecordingPlugin.Handler = null;
             pc.Dispose();
             form.Dispose();
+            Assert.Empty(dialogs);
         }
 
         private void Load(params string[] args)
@@ -63,25 +80,6 @@ namespace SharpAccessory.Tests.GenericBusinessClient
         private static string[] Entries(string plugin)
         {
             return RecordingPlugin.Journal.Where(e => e.StartsWith(plugin + ":")).Select(e => e.Substring(plugin.Length + 1)).ToArray();
-        }
-
-        private static List<string> CloseDialogs(Action action)
-        {
-            var texts = new List<string>();
-            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
-            {
-                timer.Tick += delegate
-                {
-                    foreach (var dialog in Application.OpenForms.OfType<UnhandledExceptionDialog>().ToArray())
-                    {
-                        texts.Add(dialog.Controls.OfType<TextBox>().Single().Text);
-                        dialog.Close();
-                    }
-                };
-                timer.Start();
-                action();
-            }
-            return texts;
         }
 
         [Fact]
@@ -343,11 +341,11 @@ namespace SharpAccessory.Tests.GenericBusinessClient
                     throw new InvalidProgramException("broken plugin");
             };
 
-            var reports = CloseDialogs(() => Load());
+            Load();
 
-            Assert.Single(reports);
-            Assert.Contains("broken plugin", reports[0]);
+            Assert.Contains("broken plugin", Assert.Single(dialogs));
             Assert.Contains("Ready", Entries("PluginC"));
+            dialogs.Clear();
         }
 
         [Fact]

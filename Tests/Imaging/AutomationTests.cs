@@ -48,6 +48,16 @@ namespace SharpAccessory.Tests.Imaging
             Assert.Equal(6, tiles().Length);
             Assert.Equal("The overlap must be smaller than the tile size.",
                          Assert.Throws<ArgumentException>(() => partitioner.Change(new Size(10, 6), new Size(4, 4), new Size(4, 1))).Message);
+            Accessory.Language = SharpAccessory.Globalization.Language.German;
+            try
+            {
+                Assert.Equal("Die Überlappung muss kleiner als die Kachelgröße sein.",
+                             Assert.Throws<ArgumentException>(() => partitioner.Change(new Size(10, 6), new Size(4, 4), new Size(1, 4))).Message);
+            }
+            finally
+            {
+                Accessory.Language = SharpAccessory.Globalization.Language.English;
+            }
         }
     }
 }
