@@ -17,6 +17,11 @@ namespace SharpAccessory.VisualComponents
         private const int MARGIN = 8;
 
         /// <summary>
+        /// Specifies the window message that gives a window the keyboard focus.
+        /// </summary>
+        private const int WM_SETFOCUS = 0x0007;
+
+        /// <summary>
         /// Stores the font of the caption.
         /// </summary>
         private Font hFont;
@@ -143,6 +148,40 @@ namespace SharpAccessory.VisualComponents
         {
             Location = screenLocation;
             Show();
+        }
+
+        /// <summary>
+        /// Releases the popup on its own thread, also if another thread disposes it, so that
+        /// it leaves the screen.
+        /// </summary>
+        /// <param name="disposing">Whether managed resources are released.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && IsHandleCreated && InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(Dispose));
+                return;
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Gives the keyboard focus back to the control that had it, as the popup is shown
+        /// without activation also where the platform activates it.
+        /// </summary>
+        /// <param name="m">The window message.</param>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == WM_SETFOCUS)
+            {
+                Control previous = FromHandle(m.WParam);
+                if (previous != null)
+                {
+                    previous.Focus();
+                    return;
+                }
+            }
+            base.WndProc(ref m);
         }
 
         /// <summary>

@@ -173,6 +173,22 @@ namespace SharpAccessory.Tests.GenericBusinessClient
         }
 
         [Fact]
+        public void ShowPlugin_APluginThatOverridesNothingShowsTheBaseControlWithoutTextAndToolButtons()
+        {
+            Load();
+            pc.ShowPlugin("PluginA");
+            Control client = Get<PluginA>().Control.Parent;
+
+            Assert.Equal(true, Get<PluginB>().Send(PluginMessages.ShowPlugin, "BarePlugin"));
+
+            var control = new PluginMessage(PluginMessages.Control, null, null);
+            Get<BarePlugin>().ProcessMessage(ref control);
+            Assert.Same(control.Result, client.Controls.Cast<Control>().Single());
+            Assert.Equal("", pc.Text);
+            Assert.Empty(Find<ProgramToolBar>().Items.OfType<ToolButton>());
+        }
+
+        [Fact]
         public void Messages_BannerColorToolBarRendererAndSnapshot()
         {
             Load();
@@ -216,7 +232,7 @@ namespace SharpAccessory.Tests.GenericBusinessClient
 
             Get<PluginC>().Send(PluginMessages.BroadcastContext, "selection", context);
 
-            Assert.Equal(4, received.Count);
+            Assert.Equal(5, received.Count);
             Assert.All(received, e =>
             {
                 Assert.Same(context, e.Context);
@@ -254,13 +270,15 @@ namespace SharpAccessory.Tests.GenericBusinessClient
             var dropDown = Find<ProgramToolBar>().Items.OfType<ToolStripDropDownButton>().Single();
             var item = dropDown.DropDownItems.Cast<ToolStripItem>().Single();
             Assert.Equal("Mail", item.Text);
+            Assert.True(dropDown.Visible);
             item.PerformClick();
             Assert.Equal(1, clicks);
             Assert.True(notification.IsDisposed);
+            Assert.False(dropDown.Visible);
         }
 
         [Fact]
-        public void Messages_GiveFeedbackShowsAPopupAtTheBottomRightThatFadesOut()
+        public void Messages_GiveFeedbackShowsAPopupAtTheBottomRightThatFadesOutOnItsOwnThread()
         {
             Load();
             var plugin = Get<PluginA>();
@@ -270,6 +288,8 @@ namespace SharpAccessory.Tests.GenericBusinessClient
             plugin.Send(PluginMessages.GiveFeedback, new Feedback(image, "Saved") { Length = 50 });
 
             var popup = Application.OpenForms.OfType<TextPopup>().Single();
+            int disposedOn = 0;
+            popup.Disposed += delegate { disposedOn = Thread.CurrentThread.ManagedThreadId; };
             Assert.Equal("Saved", popup.Caption);
             Assert.Same(image, popup.Image);
             Control client = plugin.Control.Parent;
@@ -282,6 +302,7 @@ namespace SharpAccessory.Tests.GenericBusinessClient
                 Thread.Sleep(10);
             }
             Assert.True(popup.IsDisposed);
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, disposedOn);
         }
 
         [Fact]

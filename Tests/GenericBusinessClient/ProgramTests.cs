@@ -113,6 +113,25 @@ namespace SharpAccessory.Tests.GenericBusinessClient
         }
 
         [Fact]
+        public void StartWithAPluginThatOverridesNothing_ShowsItUnderTheConfigurationName()
+        {
+            string plugins = Directory.CreateDirectory(Path.Combine(folder, "plugins")).FullName;
+            File.Copy(typeof(ProbePlugin).Assembly.Location, Path.Combine(plugins, "Probe.dll"));
+            var configuration = new ProgramConfiguration { PluginFolder = plugins };
+            foreach (Type type in new[] { typeof(PluginA), typeof(PluginB), typeof(PluginC) })
+                configuration.Plugins.Add(new PluginConfiguration(type.FullName) { Enabled = false });
+            var probe = new PluginConfiguration(typeof(ProbePlugin).FullName);
+            probe.ManagedConfiguration.Add(new SharpAccessory.Collections.KeyValuePair { Key = "NoHomepage", Value = "" });
+            configuration.Plugins.Add(probe);
+            string filename = Path.Combine(folder, "bare.gbcc");
+            configuration.SaveToFile(filename);
+
+            string[] report = Run(filename);
+
+            Assert.Equal("Title=bare", report[0]);
+        }
+
+        [Fact]
         public void StartWithoutFile_UsesDefaultConfigurationAndProgramFolder()
         {
             string common = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);

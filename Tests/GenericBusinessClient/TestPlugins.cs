@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using SharpAccessory.GenericBusinessClient.Plugging;
 using SharpAccessory.GenericBusinessClient.VisualComponents;
@@ -46,8 +47,13 @@ namespace SharpAccessory.Tests.GenericBusinessClient
     public class PluginC : RecordingPlugin { }
 
     /// <summary>
-    /// In a program started with GBC_PROBE_REPORT set, shows a homepage, writes what the window
-    /// shows to that file and exits the program.
+    /// A plugin that overrides nothing: the base answers every message.
+    /// </summary>
+    public class BarePlugin : Plugin { }
+
+    /// <summary>
+    /// In a program started with GBC_PROBE_REPORT set, shows a homepage unless its configuration
+    /// says NoHomepage, writes what the window shows to that file and exits the program.
     /// </summary>
     public class ProbePlugin : RecordingPlugin
     {
@@ -61,7 +67,7 @@ namespace SharpAccessory.Tests.GenericBusinessClient
                 return;
             if (msg.Message == PluginMessages.InitializeProperties)
                 properties = (PropertyComposite) msg.LParam;
-            if (msg.Message == PluginMessages.HomepageInfo)
+            if (msg.Message == PluginMessages.HomepageInfo && !properties.Configuration.Any(p => p.Key == "NoHomepage"))
                 msg.Result = new HomepageInfo("Probe", -1);
             if (msg.Message == PluginMessages.Ready)
             {
@@ -73,7 +79,7 @@ namespace SharpAccessory.Tests.GenericBusinessClient
 
         private void Report()
         {
-            Form form = Control.FindForm();
+            Form form = Control.FindForm() ?? Application.OpenForms[0];
             string notFound;
             try { Send(PluginMessages.FindPlugin, "NoSuchPlugin"); notFound = ""; }
             catch (PluginNotFoundException e) { notFound = e.Message; }

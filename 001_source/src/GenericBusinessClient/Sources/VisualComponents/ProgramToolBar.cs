@@ -72,7 +72,7 @@ namespace SharpAccessory.GenericBusinessClient.VisualComponents
             notifications.Image = Image.FromStream(new MemoryStream(Internals.Resources.Load(InternalResource.Notification)));
             notifications.Alignment = ToolStripItemAlignment.Right;
             notifications.Visible = false;
-            notifications.DropDown.Closed += (c, e) => { notifications.Visible = notifications.DropDownItems.Count > 0; };
+            notifications.DropDown.ItemRemoved += (c, e) => { notifications.Visible = notifications.DropDownItems.Count > 0; };
             Items.Add(notifications);
         }
 

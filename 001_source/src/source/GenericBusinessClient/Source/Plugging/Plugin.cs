@@ -1,3 +1,7 @@
+using System.Windows.Forms;
+
+using SharpAccessory.GenericBusinessClient.VisualComponents;
+
 namespace SharpAccessory.GenericBusinessClient.Plugging
 {
     /// <summary>
@@ -17,6 +21,11 @@ namespace SharpAccessory.GenericBusinessClient.Plugging
         /// Stores the broadcast context event.
         /// </summary>
         private BroadcastContextEventHandler broadcastContext;
+
+        /// <summary>
+        /// Stores the control the base answers if the plugin gives none.
+        /// </summary>
+        private Control control;
 
         #endregion
 
@@ -43,8 +52,9 @@ namespace SharpAccessory.GenericBusinessClient.Plugging
 
         /// <summary>
         /// Processes a message of the host. A plugin overrides it for the messages it answers and
-        /// calls the base for the others: it keeps the callback, answers no homepage and raises
-        /// <see cref="BroadcastContext"/>.
+        /// calls the base for the others: it keeps the callback, raises <see cref="BroadcastContext"/>
+        /// and, unless the plugin gives them, answers no homepage, an empty control, an empty text
+        /// and no tool buttons.
         /// </summary>
         /// <param name="msg">The message; its result goes back to the host.</param>
         public virtual void ProcessMessage(ref PluginMessage msg)
@@ -56,7 +66,24 @@ namespace SharpAccessory.GenericBusinessClient.Plugging
                     break;
 
                 case PluginMessages.HomepageInfo:
-                    msg.Result = HomepageInfo.Empty;
+                    msg.Result = msg.Result ?? HomepageInfo.Empty;
+                    break;
+
+                case PluginMessages.Control:
+                    if (control == null)
+                    {
+                        control = new Control();
+                        control.Dock = DockStyle.Fill;
+                    }
+                    msg.Result = msg.Result ?? control;
+                    break;
+
+                case PluginMessages.Text:
+                    msg.Result = msg.Result ?? "";
+                    break;
+
+                case PluginMessages.ToolButtons:
+                    msg.Result = msg.Result ?? new ToolButton[0];
                     break;
 
                 case PluginMessages.BroadcastContext:
