@@ -59,6 +59,12 @@ namespace SharpAccessory.Tests.Imaging
             Assert.Same(layer, network.Layer);
             Assert.Equal(new uint[] { 1, 3 }, network.Neighbourhood[layer.Objects.GetObjectById(2)].Neighbours.ToArray().Select(o => o.Id));
             Assert.Equal(new uint[] { 1 }, new ObjectNetwork(layer, layer).Neighbourhood[layer.Objects.GetObjectById(2)].Neighbours.ToArray().Select(o => o.Id));
+
+            // an object without neighbours has none of the class around it
+            var lone = Images.Layer("1..");
+            RatioOfNeighbouring.ProcessLayer(red, lone);
+            RatioOfTouching.ProcessLayer(red, lone);
+            Assert.Equal((0.0, 0.0), (lone.Objects[0].Features["RatioOfNeighbouring(red)"].Value, lone.Objects[0].Features["RatioOfTouching(red)"].Value));
         }
 
         [Fact]

@@ -225,6 +225,7 @@ namespace SharpAccessory.Tests.Imaging
             Assert.Equal(0, ellipse.Angle, 3);
             var upright = CorrespondingEllipse.FromContour(new Contour(bar.GetPoints().Select(p => new Point(p.Y, p.X)).ToArray()));
             Assert.Equal(System.Math.PI / 2, System.Math.Abs(upright.Angle), 3);
+            Assert.Equal(0, CorrespondingEllipse.FromContour(Images.Layer("111", "111", "111").Objects[0].Contour).Angle, 3);
 
             var segment = Assert.Single(ConcaveContourSegment.FindAll(contour));
             Assert.Equal(new Point(3, 2), contour[segment.Center]);

@@ -153,7 +153,7 @@ namespace SharpAccessory.Imaging.Segmentation
 				z = 1;
 			}
 
-			theta = (Single)(w * (1 - z) * 1.570796f /*1/2 PI*/ + System.Math.Atan((double)((cy * cy - cx * cx) / (d1 * d1 - d2 * d2)))) / 2.0f;
+			theta = (Single)(w * (1 - z) * 1.570796f /*1/2 PI*/ + (cy * cy - cx * cx == 0 ? 0 : System.Math.Atan((double)((cy * cy - cx * cx) / (d1 * d1 - d2 * d2))))) / 2.0f;
 
 			return new CorrespondingEllipse(major, minor, theta);
 		}

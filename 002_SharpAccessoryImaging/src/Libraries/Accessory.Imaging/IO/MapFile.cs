@@ -269,9 +269,7 @@ namespace SharpAccessory.Imaging.IO
         {
             // Load map image
             MemoryStream stream = new MemoryStream(data);
-            Bitmap bmp;
-            using(stream)
-                bmp = new Bitmap(stream);
+            Bitmap bmp = new Bitmap(stream);
 
             BitmapProcessor processor = new BitmapProcessor(bmp);
             int height = processor.Height;
@@ -301,6 +299,7 @@ namespace SharpAccessory.Imaging.IO
             // Dispose un-managed resources
             processor.Dispose();
             bmp.Dispose();
+            stream.Dispose();
 
             map.Seal();
 

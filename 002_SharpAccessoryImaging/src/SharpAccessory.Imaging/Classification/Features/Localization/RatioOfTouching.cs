@@ -79,6 +79,9 @@ namespace SharpAccessory.Imaging.Classification.Features.Localization
                 if(neighbourhood.Neighbours[i].Class == cls)
                     noItems++;
             
+            if (neighbourhood.Neighbours.Count == 0)
+                return 0;
+
             return 1.0 * noItems / neighbourhood.Neighbours.Count;
         }
 
