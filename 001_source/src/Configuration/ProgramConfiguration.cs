@@ -341,7 +341,7 @@ namespace SharpAccessory.GenericBusinessClient.Configuration
 
         private static bool GetIsWellKnownVersion(string version)
         {
-            if ((version == ProgramConfiguration.WRITING_FILE_VERSION))
+            if (version == ProgramConfiguration.WRITING_FILE_VERSION)
                 return true;
 
             return false;

@@ -211,8 +211,8 @@ namespace SharpAccessory.GenericBusinessClient.VisualComponents
             if (plugins != null)
                 foreach (PluginInfo info in plugins)
                 {
-                    Type baseType = info.Plugin.GetType();
-                    if (baseType == type || baseType.IsSubclassOf(type))
+                    Type pluginType = info.Plugin.GetType();
+                    if (pluginType == type || pluginType.IsSubclassOf(type))
                         found.Add(info.Plugin);
                 }
 
@@ -230,7 +230,7 @@ namespace SharpAccessory.GenericBusinessClient.VisualComponents
             Accessory.EnsureNotNull("feedback", feedback);
 
             var popup = new TextPopup();
-            popup.HFont = new Font("Microssoft Sans Serif", 12, FontStyle.Bold);
+            popup.HFont = new Font("Microsoft Sans Serif", 12, FontStyle.Bold);
             popup.Caption = feedback.Text;
             popup.Image = feedback.Image;
             popup.Opacity = 0.0;
@@ -657,10 +657,8 @@ namespace SharpAccessory.GenericBusinessClient.VisualComponents
             if (InnerControl.Size.IsEmpty)
                 return;
 
-            int maxWidth;
-            int maxHeight;
-            maxHeight = InnerControl.ClientSize.Height;
-            maxWidth = InnerControl.ClientSize.Width;
+            int maxHeight = InnerControl.ClientSize.Height;
+            int maxWidth = InnerControl.ClientSize.Width;
 
             foreach (Panel dockPanel in
                 new[] {pnlDockLeft, pnlDockTop, pnlDockRight, pnlDockBottom})
