@@ -339,7 +339,7 @@ namespace SharpAccessory.Imaging.Automation
 		{
 			// current thread is expected to be the main one
 			// otherwise a COM-like cross threading exception rises
-			if (!((object) Thread.CurrentThread == (object) thread))
+			if (!(Thread.CurrentThread == thread))
 				return;
 
 

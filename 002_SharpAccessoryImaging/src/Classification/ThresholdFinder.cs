@@ -26,7 +26,6 @@ namespace SharpAccessory.Imaging.Classification
 			double weightMax = double.MinValue;
 			int level = -1;
 			double m = 0;
-			double mAll = 0;
 			double avgMAll = 0;
 			double avgM = 0;
 			int i;
@@ -41,14 +40,14 @@ namespace SharpAccessory.Imaging.Classification
 			for (i = 0; i < length; i++)
 			{
 				int tmp = i + 1;
-				float temp = (float)histogram[i] / (float)(sum);
+				float temp = (float)histogram[i] / sum;
 				avgMAll += tmp * temp;
 			}
 
 			for (i = 0; i <= levelMax; i++)
 			{
 				int tmp = i + 1;
-				float temp = (float)histogram[i] / (float)(sum);
+				float temp = (float)histogram[i] / sum;
 				avgM += tmp * temp;
 				m += temp;
 

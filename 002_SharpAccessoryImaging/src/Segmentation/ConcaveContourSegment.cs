@@ -151,10 +151,10 @@ namespace SharpAccessory.Imaging.Segmentation
 				Point pStart = cHullPoints[i];
 
 				cHullAngle = Geometry.GetAngle(pStart, pEnd);
-				cHullAngle += 1.5707963267948966;
+				cHullAngle += System.Math.PI / 2;
 
 				if (cHullAngle > System.Math.PI)
-				{ cHullAngle = -6.283185307179586 + cHullAngle; }
+				{ cHullAngle = -2 * System.Math.PI + cHullAngle; }
 
 				if (end < start)
 				{ n = length - start + end - 1; }
@@ -167,11 +167,11 @@ namespace SharpAccessory.Imaging.Segmentation
 				for (int j = 0; j < n; j++)
 				{
 					nextIndex = (start + j + 1 + length) % length;
-					double num = Geometry.GetHeight(pStart, pEnd, contour[nextIndex]);
-					if (num > depth) //find max Displacement
+					double height = Geometry.GetHeight(pStart, pEnd, contour[nextIndex]);
+					if (height > depth) //find max Displacement
 					{
 						centerIndex = nextIndex;
-						depth = num;
+						depth = height;
 					}
 				}
 
@@ -193,20 +193,20 @@ namespace SharpAccessory.Imaging.Segmentation
 		{
 			List<ConcaveContourPoint> points = new List<ConcaveContourPoint>();
 			int length = this.contour.Length;
-			int num2;
+			int count;
 			Point pStart = this.contour[this.start];
 			Point pEnd = this.contour[this.end];
 
 			if (this.end < this.start)
 			{
-				num2 = length - this.start + this.end + 1;
+				count = length - this.start + this.end + 1;
 			}
 			else
 			{
-				num2 = this.end - this.start + 1;
+				count = this.end - this.start + 1;
 			}
 
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < count; i++)
 			{
 				int index = (this.start + i + length) % length;
 				Point p = this.contour[index];

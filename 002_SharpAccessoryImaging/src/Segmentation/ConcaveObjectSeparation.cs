@@ -112,11 +112,11 @@ namespace SharpAccessory.Imaging.Segmentation
 							if (p1.Segment == p2.Segment) continue;
 
 							// Calculate the distance from p1 to p2
-							sum = Geometry.GetDistance((double)p1.X, (double)p1.Y, (double)p2.X, (double)p2.Y);
+							sum = Geometry.GetDistance(p1.X, p1.Y, p2.X, p2.Y);
 
 							// Calculate the angles from p1 to p2 and from p2 to p1.
-							double angle12 = Geometry.GetAngle((double)p1.X, (double)p1.Y, (double)p2.X, (double)p2.Y);
-							double angle21 = Geometry.GetAngle((double)p2.X, (double)p2.Y, (double)p1.X, (double)p1.Y);
+							double angle12 = Geometry.GetAngle(p1.X, p1.Y, p2.X, p2.Y);
+							double angle21 = Geometry.GetAngle(p2.X, p2.Y, p1.X, p1.Y);
 
 							// Calculate the absolute deviations of angle12 and angle21
 							// to the contour segments' slopes.
@@ -140,8 +140,8 @@ namespace SharpAccessory.Imaging.Segmentation
 					{	//SharpAccessory.Imaging.Segmentation.ConcaveObjectSeparation
 						
 						// Draw a line between left and right in the map with fill mode 0.
-						double theta = Geometry.GetAngle((double)left.X, (double)left.Y, (double)right.X, (double)right.Y);
-						double distance = Geometry.GetDistance((double)left.X, (double)left.Y, (double)right.X, (double)right.Y);
+						double theta = Geometry.GetAngle(left.X, left.Y, right.X, right.Y);
+						double distance = Geometry.GetDistance(left.X, left.Y, right.X, right.Y);
 						double sin = System.Math.Sin(theta);
 						double cos = System.Math.Cos(theta);
 						for (float d = 0; d <= distance; d++)

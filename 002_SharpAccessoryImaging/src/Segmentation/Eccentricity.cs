@@ -150,7 +150,7 @@ namespace SharpAccessory.Imaging.Segmentation
 			imageObject.EnsureAssignedToLayer();
 
 			double angle, diameter, smallGap, largeGap;
-			PointF cCenter, cRight, cLeft, center;
+			PointF cRight, cLeft, center;
 			PointF pLeft, pRight;
 
 			// Find centroids.
@@ -220,18 +220,13 @@ namespace SharpAccessory.Imaging.Segmentation
 
 			Rectangle rect = imageObject.Contour.FindBoundingBox();
 
-			int u1 = rect.Bottom;
-			int u2 = rect.Right;
-			int u3 = rect.Y;
-			int u4 = rect.X;
-
 			float num = 0;
 			float x = 0;
 			float y = 0;
-			for (int u = u3; u < u1; u++)
+			for (int u = rect.Y; u < rect.Bottom; u++)
 			{	//SharpAccessory.Imaging.Segmentation.Eccentricity
 			
-				for (int v = u4; v < u2; v++)
+				for (int v = rect.X; v < rect.Right; v++)
 				{	//SharpAccessory.Imaging.Segmentation.Eccentricity
 
 					if (imageObject.Layer.Map[v, u] == imageObject.Id)
