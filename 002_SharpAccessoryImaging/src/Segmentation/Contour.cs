@@ -139,7 +139,7 @@ namespace SharpAccessory.Imaging.Segmentation
 			Int32[] chainCode = GetChainCode();
 			points = new FreemanPoint[chainCode.Length];
 
-			Int32 u;
+			Int32 next;
 			Int32 lastIndex = points.Length - 1;
 			if (points.Length != 0)
 			{
@@ -149,9 +149,9 @@ namespace SharpAccessory.Imaging.Segmentation
 			for (Int32 i = 1; i <= lastIndex; i++)
 			{
 				Int32 prev = chainCode[i - 1];
-				u = chainCode[i];
+				next = chainCode[i];
 
-				points[i] = new FreemanPoint(this[i], prev, u);
+				points[i] = new FreemanPoint(this[i], prev, next);
 			}
 
 			return points;
@@ -214,8 +214,8 @@ namespace SharpAccessory.Imaging.Segmentation
 			Accessory.EnsureNotNull("map", map);
 
 			FreemanPoint[] freeman;
-			FreemanPoint pp1, g, closing;
-			Int32 fime, max;
+			FreemanPoint point, opening, closing;
+			Int32 maxLine, max;
 			Rectangle rect = FindBoundingBox();
 
 			freeman = GetFreemanPoints();
@@ -245,34 +245,34 @@ namespace SharpAccessory.Imaging.Segmentation
 			{
 				for (Int32 j = 0; j <= maxFreeman; j++)
 				{
-					pp1 = freeman[j];
-					if (pp1.Y == y)
+					point = freeman[j];
+					if (point.Y == y)
 					{
-						if (pp1.IsOpeningPoint || pp1.IsClosingPoint)
+						if (point.IsOpeningPoint || point.IsClosingPoint)
 						{
-							lines.Add(pp1);
+							lines.Add(point);
 						}
 					}
 				}
 
 				lines.Sort(Compare);
 
-				fime = lines.Count - 1;
-				for (Int32 j = 0; j <= fime; j++)
+				maxLine = lines.Count - 1;
+				for (Int32 j = 0; j <= maxLine; j++)
 				{
-					g = lines[j];
+					opening = lines[j];
 
-					if (g.IsOpeningPoint)
+					if (opening.IsOpeningPoint)
 					{
-						closing = g;
-						for (Int32 k = j + 1; k <= fime; k++)
+						closing = opening;
+						for (Int32 k = j + 1; k <= maxLine; k++)
 						{
 							closing = lines[k];
 							if (closing.IsClosingPoint)
 							{ break; }
 						}
 
-						for (Int32 f = g.X + 1; f < closing.X; f++)
+						for (Int32 f = opening.X + 1; f < closing.X; f++)
 						{
 							if (map[f, y] != id)
 							{
