@@ -288,9 +288,9 @@ namespace SharpAccessory.Imaging.Automation
 				XmlNode step = steps[i];
 				
 				// create an empty processing step
-				ImageProcessingStep step1 = ImageProcessingStep.Empty;
-				step1.Name = ReadAttribute("Name", step);
-				step1.Source = ReadNode("Source", step);
+				ImageProcessingStep item = ImageProcessingStep.Empty;
+				item.Name = ReadAttribute("Name", step);
+				item.Source = ReadNode("Source", step);
 
 				// read arguments
 				XmlNodeList arguments = step.SelectNodes("Argument");
@@ -305,12 +305,12 @@ namespace SharpAccessory.Imaging.Automation
 					pair.Key   = ReadAttribute("Name",  argument);
 					
 					// add to collection
-					step1.Arguments.Add(pair);
+					item.Arguments.Add(pair);
 				}
 				
 				
 				// add to collection
-				destination.processingSteps.Add(step1);
+				destination.processingSteps.Add(item);
 			}
 		}
 

@@ -154,7 +154,7 @@ namespace SharpAccessory.Imaging.Classification
 			double certitude;
 			double threshold;
 			Operator op;
-			string fieldName;
+			string feature;
 
 			for (int i = 0; i < ruleNodes.Count; i++)
 			{
@@ -163,8 +163,8 @@ namespace SharpAccessory.Imaging.Classification
 				certitude = double.Parse(ReadAttribute("Certitude", ruleNode), nif);
 				threshold = double.Parse(ReadAttribute("Threshold", ruleNode), nif);
 				op = StringToOperator(ReadAttribute("Operator", ruleNode));
-				fieldName = ReadAttribute("Feature", ruleNode);
-				destination.rules.Add(new Rule(cls, op, fieldName, threshold, certitude));
+				feature = ReadAttribute("Feature", ruleNode);
+				destination.rules.Add(new Rule(cls, op, feature, threshold, certitude));
 			}
 		}
 		//---------------------------------------------------------------------

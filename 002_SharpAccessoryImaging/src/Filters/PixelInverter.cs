@@ -25,7 +25,7 @@ namespace SharpAccessory.Imaging.Filters
 		{
 			Accessory.EnsureNotNull("processor", processor);
 
-			uint t;
+			uint a;
 			uint pixel, r, g, b;
 			uint[] srcPixels = processor.GetPixels();
 
@@ -34,7 +34,7 @@ namespace SharpAccessory.Imaging.Filters
 				// we need to invert the colors only
 				// not the alpha chanel
 				pixel = srcPixels[i];
-				t = (pixel & 0xFF000000) >> 24;	// cache to save time
+				a = (pixel & 0xFF000000) >> 24;	// cache to save time
 
 				// to get the values between 0 and 255
 				r = (pixel & 0x00FF0000) >> 16;
@@ -47,7 +47,7 @@ namespace SharpAccessory.Imaging.Filters
 				b = 255 - b;
 
 				// now we'll put down everything back correctly
-				pixel = t << 24 | r << 16 | g << 8 | b;
+				pixel = a << 24 | r << 16 | g << 8 | b;
 				srcPixels[i] = pixel;
 			}
 

@@ -69,10 +69,10 @@ namespace SharpAccessory.Imaging.Segmentation
 						if (p != n)
 							continue;
 
-						pU = distances[x + 1, y];
-						pL = distances[x, y + 1];
-						pD = distances[x - 1, y];
-						pR = distances[x, y - 1];
+						pR = distances[x + 1, y];
+						pD = distances[x, y + 1];
+						pL = distances[x - 1, y];
+						pU = distances[x, y - 1];
 
 						if (pU <= n && pR <= n && pD <= n && pL <= n)
 							distances[x, y] = (p - 1);
