@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Xml;
 using SharpAccessory.GenericBusinessClient.Configuration;
 using SharpAccessory.GenericBusinessClient.VisualComponents;
 using Xunit;

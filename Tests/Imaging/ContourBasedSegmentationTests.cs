@@ -1,6 +1,5 @@
 using System.Linq;
 using SharpAccessory.Imaging.Filters;
-using SharpAccessory.Imaging.Processors;
 using SharpAccessory.Imaging.Segmentation;
 using Xunit;
 

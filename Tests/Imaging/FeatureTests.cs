@@ -1,4 +1,3 @@
-using System.Drawing;
 using SharpAccessory.Imaging.Classification;
 using SharpAccessory.Imaging.Classification.Features.Color;
 using SharpAccessory.Imaging.Classification.Features.Gradient;
