@@ -213,6 +213,7 @@ namespace SharpAccessory.Tests.Imaging
             Assert.Equal(new Rectangle(0, 0, 10, 7), hull.FindBoundingBox());
             Assert.True(hull.Contains(0, 6));
             Assert.False(hull.Contains(2, 3));
+            Assert.Equal(new Rectangle(0, 0, 1, 3), ConvexHull.FromContour(Images.Layer("1", "1", "1").Objects[0].Contour).FindBoundingBox());
             var hullProperties = ConvexHullProperties.FromConvexHull(hull);
             var properties = ContourProperties.FromContour(contour);
             Assert.Equal(16, ContourProperties.FromContour(bar).Area);

@@ -264,7 +264,7 @@ namespace SharpAccessory.Imaging.Segmentation
 					xmin = p.X;
 					ymin = p.Y;
 				}
-				if (p.X > xmax || (p.X == xmax && p.Y < ymax))
+				if (p.X > xmax || (p.X == xmax && p.Y > ymax))
 				{
 					xmax = p.X;
 					ymax = p.Y;
