@@ -62,6 +62,7 @@ namespace SharpAccessory.GenericBusinessClient
             Accessory.Title = PRODUCT_NAME;
             string filename = GetConfigurationFilename(args, out configurationName);
             ProgramConfiguration configuration;
+            bool unreadable = false;
             try
             {
                 configuration = ProgramConfiguration.FromFile(filename);
@@ -69,6 +70,7 @@ namespace SharpAccessory.GenericBusinessClient
             catch (Exception)
             {
                 configuration = ProgramConfiguration.Default;
+                unreadable = File.Exists(filename);
             }
             Accessory.Icon = TryLoadIcon(configuration.Icon);
             Accessory.Language = configuration.Language;
@@ -122,7 +124,8 @@ namespace SharpAccessory.GenericBusinessClient
             }
             try
             {
-                configuration.SaveToFile(filename);
+                if (!unreadable)
+                    configuration.SaveToFile(filename);
             }
             catch (Exception) { }
         }

@@ -150,7 +150,7 @@ namespace SharpAccessory.Tests.GenericBusinessClient
         }
 
         [Fact]
-        public void StartWithCorruptFile_StartsWithDefaultAndRewritesIt()
+        public void StartWithCorruptFile_StartsWithDefaultAndKeepsTheFile()
         {
             string filename = Path.Combine(folder, "bad.GBCC");
             File.WriteAllText(filename, "no xml");
@@ -161,7 +161,7 @@ namespace SharpAccessory.Tests.GenericBusinessClient
             Assert.Equal("Bounds={X=0,Y=0,Width=1024,Height=768}", report[1]);
             Assert.Equal("Icon={Width=32, Height=32}", report[3]);
             Assert.Equal("NotFound=The plugin 'NoSuchPlugin' has not been found.", report[6]);
-            Assert.Equal("%Application.StartupPath%", ProgramConfiguration.FromFile(filename).PluginFolder);
+            Assert.Equal("no xml", File.ReadAllText(filename));
         }
     }
 }
