@@ -46,7 +46,7 @@ namespace SharpAccessory.VisualComponents
         #region Properties
 
         /// <summary>
-        /// Gets or sets the font of the caption.
+        /// Gets or sets the font of the caption; setting it releases the font it replaces.
         /// </summary>
         public Font HFont
         {
@@ -56,13 +56,14 @@ namespace SharpAccessory.VisualComponents
             }
             set
             {
+                hFont.Dispose();
                 hFont = value;
                 UpdateSize();
             }
         }
 
         /// <summary>
-        /// Gets the font of the text; it belongs to this popup.
+        /// Gets the font of the text; the owner of the popup releases it with the popup.
         /// </summary>
         public Font LFont
         {

@@ -303,6 +303,13 @@ namespace SharpAccessory.Tests.GenericBusinessClient
             }
             Assert.True(popup.IsDisposed);
             Assert.Equal(Thread.CurrentThread.ManagedThreadId, disposedOn);
+            using (var own = new TextPopup())
+            using (var font = new Font(own.LFont, FontStyle.Italic))
+            {
+                Font made = own.HFont;
+                own.HFont = font;
+                Assert.Throws<ArgumentException>(() => made.GetHeight());
+            }
         }
 
         [Fact]
